@@ -16,7 +16,7 @@ namespace Garretor.App
 {
     public static class AppDispBuilderExtensions
     {
-        public static IAppBuilder AddAccount(this IAppBuilder appBuilder, IUserManager userManager, string deviceNo, Action<IUserBuilder> options = null)
+        public static IAppBuilder AddAccount(this IAppBuilder appBuilder, ref IUserManager userManager, string deviceNo, Action<IUserBuilder> options = null)
         {
             var configuration = appBuilder.GetConfiguration();
             var userConfig = GetUserConfig(appBuilder, configuration);

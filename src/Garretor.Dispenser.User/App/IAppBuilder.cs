@@ -1,0 +1,9 @@
+using Microsoft.Extensions.Configuration;
+
+namespace Garretor.App
+{
+    public interface IAppBuilder
+    {
+        IConfiguration GetConfiguration();
+    }
+}
