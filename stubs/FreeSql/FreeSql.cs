@@ -8,7 +8,7 @@ using Microsoft.Data.Sqlite;
 
 public interface IFreeSql
 {
-    void CreateTable(Type type);
+    bool CreateTable(Type type);
     long Count<T>(Func<T, bool> predicate);
     int Insert<T>(List<T> items);
 }
@@ -35,9 +35,9 @@ namespace FreeSql
             return this;
         }
 
-        public void CreateTable(Type type)
+        public bool CreateTable(Type type)
         {
-            Run($"CREATE TABLE IF NOT EXISTS {type.Name} (Json TEXT)");
+            return Run("SELECT name FROM sqlite_master WHERE name = $p", type.Name).Count == 0 && Run($"CREATE TABLE {type.Name} (Json TEXT)") != null;
         }
 
         public long Count<T>(Func<T, bool> predicate)
@@ -56,7 +56,7 @@ namespace FreeSql
             using var connection = new SqliteConnection(connectionString);
             connection.Open();
             using var command = new SqliteCommand(sql, connection);
-            command.Parameters.AddWithValue("$p", value ?? "");
+            command.Parameters.AddWithValue("$p", value);
             using var reader = command.ExecuteReader();
             var rows = new List<string>();
             while (reader.Read())

@@ -46,8 +46,10 @@ namespace Garretor.Repositories
         {
             foreach (var type in CodeFirst)
             {
-                freeSql.CreateTable(type);
-                logger.Info($"table {type.Name} ready");
+                if (freeSql.CreateTable(type))
+                {
+                    logger.Info($"table {type.Name} created");
+                }
             }
             return Task.CompletedTask;
         }
